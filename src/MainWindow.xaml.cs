@@ -20,6 +20,7 @@ using ChartDirector;
 using System.Threading;
 using System.Windows.Threading;
 using System.Security.Principal;
+using HelperLib;
 
 namespace SSDWidget
 {
@@ -111,7 +112,7 @@ namespace SSDWidget
         public WindowDriveInfo window_drive_info;
 
         private WindowSMART window_smart;
-        private WindowTool window_tool;
+        private WindowDiskUtil window_tool;
         private WindowDiskUtil window_disk_util;
         private WindowDynamicMonitor window_dynamic_monitor;
         private WindowCoreAnalyzerWorkload window_core_analyzer_workload;
@@ -217,7 +218,7 @@ namespace SSDWidget
 
             window_smart = new WindowSMART();
 
-            window_tool = new WindowTool();
+            window_tool = new WindowDiskUtil();
 
             window_disk_util = new WindowDiskUtil();
 
@@ -392,7 +393,7 @@ namespace SSDWidget
         {
             Refresh();
 
-            if (SettingLog.isCheckStatus)
+            if (SettingLog.isAutoSave)
             {
                 window_setting.SaveLog(SettingLog.LogPath);
             }
@@ -657,6 +658,14 @@ namespace SSDWidget
                     GC.Collect();
                     GetWorkLoadStatus(devcnt);
                     GC.Collect();
+                    CoreAnalyzerReadSMARTLog(devcnt);
+                    GC.Collect();
+
+                    if (CoreAnalyzerWorkload.LogVersion[devcnt] == 2)
+                    {
+                        CoreAnalyzerReadSMARTLog2(devcnt);
+                    }
+
                     devcnt++;
                 }
             }
@@ -742,8 +751,7 @@ namespace SSDWidget
 
         /// <summary>
         /// Rebuilds the whole device list while keeping the selected index. This is used after the
-        /// write-protect state changes, and it also reloads the CoreAnalyzer logs, which the
-        /// standard scan does not.
+        /// write-protect state changes, and it also reloads the CoreAnalyzer logs.
         /// </summary>
         public void WriteProtectRefreshUpdate()
         {
@@ -1060,35 +1068,6 @@ namespace SSDWidget
             // process exits.
             notifyIcon1.Visible = false;
             notifyIcon1.Dispose();
-        }
-
-        private void SetRTCSetting()
-        {
-            window_rtc.SetCountdownShutdownSetting();
-            if(window_rtc.checkBox_CountdownShutdown.IsChecked.Value)
-            {
-                window_rtc.CountdownShutdownContinue();
-            }
-
-            window_rtc.SetPeriodicBootShutdownSetting();
-            if (window_rtc.checkBox_PeriodicBootShutdown.IsChecked.Value)
-            {
-                if(window_rtc.checkBox_SelPeriodicShutdown.IsChecked.Value)
-                {
-                    window_rtc.PeriodicBootShutdownContinue();
-                }
-            }
-
-            window_rtc.SetSpecifcBootShutdownSetting();
-            if (window_rtc.checkBox_SpecifcBootShutdown.IsChecked.Value)
-            {
-                if (window_rtc.checkBox_SelSpecifcShutdown.IsChecked.Value)
-                {
-                    window_rtc.SpecifcBootShutdownContinue();
-                }
-            }
-
-            window_rtc.SetCancelAlarmButtonStatus();
         }
 
         private void SetSetting()
@@ -1709,9 +1688,7 @@ namespace SSDWidget
 
         public void RTCSetPresentTime(int i)
         {
-            // The DLL's RTC_SetTime takes this index as its phyno argument. The caller's device
-            // index is passed through unchanged, not DriveInfoLog.Phyno.
-            int phyno = i;
+            int phyno = DriveInfoLog.Phyno[i];
             int busType = DriveInfoLog.busType[i];
             
             // Formatting the time to the second and parsing it back drops the sub-second part, so
