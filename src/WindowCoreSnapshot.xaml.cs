@@ -1,6 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 
 namespace SSDWidget
 {
@@ -70,24 +68,8 @@ namespace SSDWidget
             this.Grid_Coresnapshot_DataBackup.Visibility = Visibility.Visible;
             this.Grid_Coresnapshot_DataRecovery.Visibility = Visibility.Visible;
 
-            SetButtonStatus(this.Btn_Coresnapshot_DataBackup, this.label_Coresnapshot_DataBackup, (mode == 0) || (mode == 2));
-            SetButtonStatus(this.Btn_Coresnapshot_DataRecovery, this.label_Coresnapshot_DataRecovery, mode == 1);
-        }
-
-        private void SetButtonStatus(Button button, Label label, bool isEnabled)
-        {
-            if (isEnabled)
-            {
-                button.IsEnabled = true;
-                button.IsDefault = false;
-                label.Foreground = (SolidColorBrush)(new BrushConverter().ConvertFrom("#FFD0F154"));
-            }
-            else
-            {
-                button.IsEnabled = false;
-                button.IsDefault = true;
-                label.Foreground = Brushes.Gray;
-            }
+            WindowDiskUtil.SetButtonStatus(this.Btn_Coresnapshot_DataBackup, this.label_Coresnapshot_DataBackup, (mode == 0) || (mode == 2));
+            WindowDiskUtil.SetButtonStatus(this.Btn_Coresnapshot_DataRecovery, this.label_Coresnapshot_DataRecovery, mode == 1);
         }
     }
 }

@@ -64,9 +64,9 @@ namespace SSDWidget
 
         /// <summary>
         /// A supported function gets an enabled button with a highlighted label; any other is
-        /// greyed out.
+        /// greyed out. The CoreSnapshot page sets its buttons the same way.
         /// </summary>
-        private void SetButtonStatus(Button button, Label label, bool isSupport)
+        public static void SetButtonStatus(Button button, Label label, bool isSupport)
         {
             if (isSupport)
             {
