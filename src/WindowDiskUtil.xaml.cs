@@ -12,7 +12,7 @@ namespace SSDWidget
     {
         // Get Coresnapshot status
         [DllImport("SSDWidgetFunc.dll", EntryPoint = "CoresnapshotGetStatus", CallingConvention = CallingConvention.Cdecl)]
-        public static extern int lpDLLCoresnapshotGetStatus(int phyno, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 6)] byte[] data);
+        private static extern int lpDLLCoresnapshotGetStatus(int phyno, [In, Out, MarshalAs(UnmanagedType.LPArray, SizeConst = 6)] byte[] data);
 
         public bool isWPFinished;
 
@@ -66,7 +66,7 @@ namespace SSDWidget
         /// A supported function gets an enabled button with a highlighted label; any other is
         /// greyed out. The CoreSnapshot page sets its buttons the same way.
         /// </summary>
-        public static void SetButtonStatus(Button button, Label label, bool isSupport)
+        internal static void SetButtonStatus(Button button, Label label, bool isSupport)
         {
             if (isSupport)
             {

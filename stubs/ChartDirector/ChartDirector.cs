@@ -8,9 +8,10 @@ namespace ChartDirector
 {
     public class Chart
     {
-        public const int Transparent = unchecked((int)0xff000000);
-        public const int DataColor = 0x8;
-        public const int TopCenter = 8;
+        // Only the callers' names matter here: no colour or position is drawn.
+        public const int Transparent = -1;
+        public const int DataColor = 1;
+        public const int TopCenter = 2;
 
         public static string setLicenseCode(string licenseCode)
         {
