@@ -234,8 +234,8 @@ static uint64_t KeyNumber(int phyno, const char *key)
     return strtoull(value, NULL, 0);
 }
 
-/* A comma-separated list of numbers; returns how many were read. */
-static int KeyList(int phyno, const char *key, uint64_t *out, int max)
+/* A comma-separated list of numbers, at most max of them. */
+static void KeyList(int phyno, const char *key, uint64_t *out, int max)
 {
     char value[1024];
     char *p = value;
@@ -249,7 +249,6 @@ static int KeyList(int phyno, const char *key, uint64_t *out, int max)
         }
         p = end + 1;
     }
-    return count;
 }
 
 static BOOL DriveExists(int phyno)
