@@ -547,6 +547,8 @@ namespace SSDWidget
             // TotDevCnt is reset first, because both the CSMI scan and the standard scan start
             // numbering their drives from this value.
             DriveInfoLog.TotDevCnt = 0;
+            window_drive_info.comboBox_Selec_Drive.Items.Clear();
+            comboBox_Selec_Drive.Items.Clear();
 
 
             /* check SATA is Intel / AMD / MARVELL RAID mode */
@@ -1869,6 +1871,7 @@ namespace SSDWidget
             {
                 OnWindowDriveInfo();
                 window_smart.SetTable();
+                SetDriveModelDisplay();
 
                 // Every change of drive returns to the Lite2 page through the overload that skips
                 // the support checks.
@@ -2006,6 +2009,7 @@ namespace SSDWidget
 
             window_smart.SetLocate(this.Top, this.Left);
             window_smart.SetTable();
+            SetDriveModelDisplay();
 
             window_drive_info.Hide();
             window_smart.Show();
@@ -2344,6 +2348,7 @@ namespace SSDWidget
             window_core_analyzer_workload.ShowPieChart();
 
             window_smart.SetTable();
+            SetDriveModelDisplay();
         }
 
         private void Window_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)

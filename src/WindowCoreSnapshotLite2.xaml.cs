@@ -869,7 +869,7 @@ namespace SSDWidget
 
             if (DriveInfoLog.isCoresnapshotSupport[devIndex])
             {
-                byte[] buf = new byte[6];
+                byte[] buf = new byte[20];
                 GetCoresnapshotStatus(phyno, ref buf);
                 DriveInfoLog.CoresnapshotMode[devIndex] = buf[0];
                 ((MainWindow)Application.Current.MainWindow).GetSSDBackupTime(devIndex);
@@ -919,7 +919,7 @@ namespace SSDWidget
             string s_ret = "";
             string mode = "";
             string code = "";
-            byte[] buf = new byte[16];
+            byte[] buf = new byte[20];
 
             int devIndex = DriveInfoLog.CurrDev;
             int phyno = DriveInfoLog.Phyno[devIndex];
