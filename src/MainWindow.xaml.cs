@@ -305,7 +305,7 @@ namespace SSDWidget
             {
                 if (process.MainModule.FileName == currentFileName)
                     if (process.Id != currentProcess.Id)
-                        return currentProcess;
+                        return process;
             }
             return null;
         }
@@ -618,10 +618,10 @@ namespace SSDWidget
                 }
                 if (ret != 0)
                 {
-                    // Only drives reporting CoreSnapshotVersion 3 are kept by the standard scan.
-                    // Any other version removes the drive's combo item, and its index is reused
-                    // for the next physical drive.
-                    if (DriveInfoLog.CoreSnapshotVersion[devcnt] == 3)
+                    // Only drives reporting CoreSnapshotVersion 2 (the Lite2 page) are kept by the
+                    // standard scan. Any other version removes the drive's combo items, and its
+                    // index is reused for the next physical drive.
+                    if (DriveInfoLog.CoreSnapshotVersion[devcnt] == 2)
                     {
                         // The system-ready command is sent before the backup time and status are
                         // read, so both reflect the state after the host has signalled ready.
@@ -646,6 +646,7 @@ namespace SSDWidget
                     else
                     {
                         ret = 0;
+                        ComboUtil.RemoveItem(window_drive_info.comboBox_Selec_Drive, devcnt.ToString());
                         ComboUtil.RemoveItem(comboBox_Selec_Drive, devcnt.ToString());
                         continue;
                     }
@@ -1862,6 +1863,7 @@ namespace SSDWidget
             // Combo items carry the device index as a string, and an empty value means nothing is
             // selected.
             DriveInfoLog.CurrDev = int.Parse(item);
+            DriveInfoLog.CurrPart = 0;
 
             if (DriveInfoLog.CurrDev < 0)
             {
@@ -2333,7 +2335,10 @@ namespace SSDWidget
                     Btn_Tab3.Background = brush_btn_tab_o;
                     Btn_Tab4.Background = brush_btn_tab;
                     break;
+                // Case 5 is included because after a left shift the current drive can fall one
+                // position to the right of the window. It is then clamped to the last visible tab.
                 case 4:
+                case 5:
                     DriveInfoLog.CurrDev = 3 + tabShift;
 
                     Btn_Tab1.Background = brush_btn_tab;
@@ -2343,6 +2348,7 @@ namespace SSDWidget
                     break;
             }
 
+            DriveInfoLog.CurrPart = 0;
             OnWindowDriveInfo();
 
             window_core_analyzer_workload.ShowPieChart();
@@ -2471,8 +2477,8 @@ namespace SSDWidget
 
 
             // Shifting keeps CurrDev unchanged when it stays inside the window. When it falls
-            // outside, swichTab moves it to tab 1. For example, with CurrDev 0 and tabShift now 1,
-            // the index is 0, so tab 1 is selected.
+            // outside, swichTab moves it to tab 4. For example, with CurrDev 4 and tabShift now 0,
+            // the index is 5, so tab 4 is selected.
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
             swichTab(index);
         }

@@ -74,6 +74,7 @@ namespace SSDWidget
         const int DefCoresnapshotBootFaildTimes = 7;
         int ret = 0;
         int backup_pending_phyno;
+        int backup_pending_devindex;
         int DefExtendTest = 1;
         int DefSecurityErase = 2;
         int DefTrim = 3;
@@ -155,9 +156,10 @@ namespace SSDWidget
             }
             else if (DriveInfoLog.CoresnapshotMode[i] == 3)
             {
-                // Pending mode captures the drive number so the 1-second poll keeps querying the
-                // same drive even if the current selection changes.
+                // Pending mode captures the drive number and index so the 1-second poll keeps
+                // querying and reloading the same drive even if the current selection changes.
                 backup_pending_phyno = DriveInfoLog.Phyno[DriveInfoLog.CurrDev];
+                backup_pending_devindex = DriveInfoLog.CurrDev;
                 lpDLLCoresnapshotGetRecoveryProgress(backup_pending_phyno, ref backup_pending_progress_cur, ref backup_pending_progress_end);
 
                 // Both cur == end (finished) and cur == 0 (not started) ask for a power cycle.
@@ -430,8 +432,8 @@ namespace SSDWidget
         /// </summary>
         private void timer_Tick2(object sender, EventArgs e)
         {
-            int devIndex = DriveInfoLog.CurrDev;
-            int phyno = DriveInfoLog.Phyno[devIndex];
+            int devIndex = backup_pending_devindex;
+            int phyno = backup_pending_phyno;
 
             ret = lpDLLCoresnapshotGetRecoveryProgress(backup_pending_phyno, ref backup_pending_progress_cur, ref backup_pending_progress_end);
             if (ret != 0)
@@ -665,7 +667,9 @@ namespace SSDWidget
             Marshal.Copy(data, 0, pArray, data.Length);
             // Any nonzero DLL result is reported as 1, so callers only ever see 0 (success) or 1
             // (failure).
-            if (lpDLLSetBackupTime(phyno, mode, pArray) == 0)
+            ret = lpDLLSetBackupTime(phyno, mode, pArray);
+            Marshal.FreeHGlobal(pArray);
+            if (ret == 0)
             {
                 return 0;
             }
@@ -723,6 +727,7 @@ namespace SSDWidget
                 // The buffer sent with the backup command uses the same timestamp and checksum
                 // layout as SetBackupTime.
                 ret = lpDLLCoreSnapShot_Backup(phyno, pArray);
+                Marshal.FreeHGlobal(pArray);
                 if (ret == 0)
                 {
                     return 0;
@@ -829,7 +834,7 @@ namespace SSDWidget
 
                 this.label_Status.Content = "Pending Mode. \nPlease wait for a moment.";
                 // Integer division truncates, so 99 of 100 shows 90%, not 100%.
-                int progress_value = (cur * 100 / max) / 10 * 10;
+                int progress_value = (int)((long)cur * 100 / max) / 10 * 10;
                 this.label_Progress_Percent.Content = progress_value + "%";
             }
         }
@@ -928,7 +933,7 @@ namespace SSDWidget
             {
                 // Status layout: byte 0 = mode, 1 = abort error code, 2 = system ready, 3 = auto
                 // recovery enabled, 4 = boot failed counts, 15 = boot failed time.
-                ret = this.GetCoresnapshotStatus(phyno, ref buf);
+                this.GetCoresnapshotStatus(phyno, ref buf);
                 DriveInfoLog.CoresnapshotMode[devIndex] = buf[0];
                 DriveInfoLog.CoresnapshotAbortErrorCode[devIndex] = buf[1];
                 DriveInfoLog.CoresnapshotSystemReadyStatus[devIndex] = buf[2];
@@ -1005,7 +1010,7 @@ namespace SSDWidget
                     ShutdownSystem();
                 }
 
-                if (s_ret.CompareTo("Coresnapshot Security") == 0)
+                if (func.CompareTo("Coresnapshot Security") == 0)
                 {
                     s_ret = "Coresnapshot Security Erase is completed. In order to take new effect, please do a power cycle on the SSD.";
                 }
@@ -1015,12 +1020,11 @@ namespace SSDWidget
                 }
             }
 
-            // On success buf is never filled and stays all zeros, so with isnoerrorcontinue set,
-            // successful steps show nothing. Only a step whose status reports a nonzero abort code
-            // reaches ShowResult.
-            if (isnoerrorcontinue == true) // 如果是 true 則只在 buf[1] != 0 時顯示結果
+            // With isnoerrorcontinue set, successful steps show nothing. Only a failed step reaches
+            // ShowResult, whatever abort code its status reports.
+            if (isnoerrorcontinue == true) // 如果是 true 則只在失敗時顯示結果
             {
-                if (buf[1] != 0)
+                if (ret != 0)
                 {
                     // GetResult runs on a worker thread, so the result UI is marshalled to the
                     // dispatcher. Invoke blocks until ShowResult, including its modal dialog,
@@ -1037,7 +1041,7 @@ namespace SSDWidget
         /// <summary>
         /// The order matters. The three feature settings go first and the backup goes last, because
         /// a successful "Data Backup " restarts the system right away. Intermediate steps pass
-        /// isnoerrorcontinue, so only their failures surface.
+        /// isnoerrorcontinue, so only their failures surface, and a failure ends the sequence.
         /// </summary>
         public void Do_AutoEnable_FailedCounts_FailedTimes_Backup(int bootfailedcounts, int bootfailedtimes)
         {
@@ -1055,12 +1059,24 @@ namespace SSDWidget
 
                 ret = DoCoresnapshot(DefCoresnapshotAutoRecoveryEnable, 1);
                 GetResult("Auto Recovery Enable", ret, true, false);
+                if (ret != 0)
+                {
+                    return;
+                }
 
                 ret = DoCoresnapshot(DefCoresnapshotBootFaildCounts, bootfailedcounts);
                 GetResult("Boot Failed Counts", ret, true, false);
+                if (ret != 0)
+                {
+                    return;
+                }
 
                 ret = DoCoresnapshot(DefCoresnapshotBootFaildTimes, bootfailedtimes);
                 GetResult("Boot Failed Time", ret, true, false);
+                if (ret != 0)
+                {
+                    return;
+                }
 
                 ret = DoCoresnapshot(DefCoresnapshotBackup, 0);
                 GetResult("Data Backup ", ret, false, false);
@@ -1070,8 +1086,8 @@ namespace SSDWidget
         }
 
         /// <summary>
-        /// Auto recovery is switched off first, then recovery runs. A successful "Data Recovery"
-        /// shuts the machine down, so it must be the final step.
+        /// Auto recovery is switched off first, then recovery runs unless that failed. A successful
+        /// "Data Recovery" shuts the machine down, so it must be the final step.
         /// </summary>
         public void Do_AutoDisable()
         {
@@ -1090,6 +1106,10 @@ namespace SSDWidget
                 // disable 後必須 restore
                 ret = DoCoresnapshot(DefCoresnapshotAutoRecoveryEnable, 0);
                 GetResult("Restore", ret, true, false);
+                if (ret != 0)
+                {
+                    return;
+                }
 
                 ret = DoCoresnapshot(DefCoresnapshotRecovery, 0);
                 GetResult("Data Recovery", ret, false, false);
@@ -1141,7 +1161,8 @@ namespace SSDWidget
 
         /// <summary>
         /// Backup with no confirmation dialog. The "Auto Data Backup " label does not match the
-        /// restart check in GetResult, so success does not restart the system.
+        /// restart check in GetResult, so success does not restart the system. A failure clears
+        /// the cached reboot flag, so SetInfo does not start it again until the next scan.
         /// </summary>
         private void Coresnapshot_DataBackup()
         {
@@ -1156,6 +1177,10 @@ namespace SSDWidget
                 int devIndex = DriveInfoLog.CurrDev;
 
                 ret = DoCoresnapshot(DefCoresnapshotBackup, 0);
+                if (ret != 0)
+                {
+                    DriveInfoLog.CoresnapshotAutoRecoveryRebootStatus[devIndex] = 0;
+                }
                 GetResult("Auto Data Backup ", ret, false, false);
 
                 return;

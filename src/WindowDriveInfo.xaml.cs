@@ -313,7 +313,7 @@ namespace SSDWidget
                     cnt++;
                 }
 
-                DriveInfoLog.isTRIMSupport[idx] = true;
+                DriveInfoLog.isTRIMSupport[idx] = DriveInfoLog.SupportFeature[idx].IndexOf("TRIM") >= 0;
 
                 if (DriveInfoLog.SupportFeature[idx].IndexOf("Security") >= 0)
                 {
@@ -970,6 +970,7 @@ namespace SSDWidget
 
             // int.Parse throws on any non-numeric value.
             DriveInfoLog.CurrDev = int.Parse(Value);
+            DriveInfoLog.CurrPart = 0;
 
             // A negative index is stored but not drawn.
             if (DriveInfoLog.CurrDev < 0)
