@@ -1235,8 +1235,7 @@ namespace SSDWidget
 
         private void GetTRIMPara(int i)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
             int j = 1;
 
@@ -1247,8 +1246,8 @@ namespace SSDWidget
             for (int num = 0; num <= driveInfo[0].DriveLetterCnt; num++)
             {
 
-                lpDLLGetTRIMInfo(ref lpPortNames, DriveInfoLog.Phyno[i], num, DriveInfoLog.DriveLetter[i, num]);
-                trimPara[0] = (TRIM_PARAM)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(TRIM_PARAM));
+                lpDLLGetTRIMInfo(ref ptr, DriveInfoLog.Phyno[i], num, DriveInfoLog.DriveLetter[i, num]);
+                trimPara[0] = (TRIM_PARAM)Marshal.PtrToStructure(ptr, typeof(TRIM_PARAM));
 
                 if (num < driveInfo[0].DriveLetterCnt)
                 {
@@ -1275,16 +1274,15 @@ namespace SSDWidget
 
         private bool GetDriveInfo(int i, int raidcnt)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
-            lpDLLGetDriveInfo(ref lpPortNames);
+            lpDLLGetDriveInfo(ref ptr);
 
             // These assignments only give the array and structure fields a shape before
             // PtrToStructure replaces the whole element.
             driveInfo[0].smart = new SMART_LOG[30];
             driveInfo[0].nvme_smart = new NVME_SMART_INFO();
-            driveInfo[0] = (DRIVE_INFO)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(DRIVE_INFO));
+            driveInfo[0] = (DRIVE_INFO)Marshal.PtrToStructure(ptr, typeof(DRIVE_INFO));
 
             DriveInfoLog.ModelName[i] = System.Text.Encoding.UTF8.GetString(driveInfo[0].ModelName, 0, driveInfo[0].ModelName.Length);
             DriveInfoLog.ModelName[i] = DriveInfoLog.ModelName[i].Replace("\0", "");
@@ -1451,19 +1449,18 @@ namespace SSDWidget
 
         private void GetHealthStatus(int i)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
             if (DriveInfoLog.busType[i] == (int)EUtility.BusType.BusTypeNVME)
             {
-                lpDLLPCIeGetHealthStatus(ref lpPortNames, i, (int)NVME_SMART_LOG.AvailableSpare[i], (int)NVME_SMART_LOG.AvailableSpareThreshold[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
+                lpDLLPCIeGetHealthStatus(ref ptr, i, (int)NVME_SMART_LOG.AvailableSpare[i], (int)NVME_SMART_LOG.AvailableSpareThreshold[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i]);
             }
             else
             {
-                lpDLLGetHealthStatus(ref lpPortNames, i, DriveInfoLog.SMARTVer[i], DriveInfoLog.Solution[i], DriveInfoLog.CurrentFreeBlock[i], DriveInfoLog.FreeBlockThreshold[i], DriveInfoLog.TotalLaterBadCount[i], DriveInfoLog.BadBlockThreshold[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.PECycle[i]);
+                lpDLLGetHealthStatus(ref ptr, i, DriveInfoLog.SMARTVer[i], DriveInfoLog.Solution[i], DriveInfoLog.CurrentFreeBlock[i], DriveInfoLog.FreeBlockThreshold[i], DriveInfoLog.TotalLaterBadCount[i], DriveInfoLog.BadBlockThreshold[i], DriveInfoLog.AverageEraseCount[i], DriveInfoLog.SSDProtectMode[i], DriveInfoLog.PECycle[i]);
             }
 
-            healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(HEALTH_STATUS));
+            healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure(ptr, typeof(HEALTH_STATUS));
 
             HeathStatusLog.percentage[i] = healthStatus[0].percentage;
             HeathStatusLog.status[i] = healthStatus[0].status;
@@ -1472,19 +1469,18 @@ namespace SSDWidget
 
         private void GetLifetimeStatus(int i)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
             if (DriveInfoLog.busType[i] == (int)EUtility.BusType.BusTypeNVME)
             {
-                lpDLLPCIeGetLifetimeStatus(ref lpPortNames, i, (int)NVME_SMART_LOG.PercentageUsed[i]);
+                lpDLLPCIeGetLifetimeStatus(ref ptr, i, (int)NVME_SMART_LOG.PercentageUsed[i]);
             }
             else
             {
-                lpDLLGetLifetimeStatus(ref lpPortNames, DriveInfoLog.Solution[i], DriveInfoLog.SerialNumber[i], i, DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i], DriveInfoLog.PowerOnHours[i]);
+                lpDLLGetLifetimeStatus(ref ptr, DriveInfoLog.Solution[i], DriveInfoLog.SerialNumber[i], i, DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i], DriveInfoLog.PowerOnHours[i]);
             }
 
-            lifetimeStatus[0] = (LIFETIME_STATUS)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(LIFETIME_STATUS));
+            lifetimeStatus[0] = (LIFETIME_STATUS)Marshal.PtrToStructure(ptr, typeof(LIFETIME_STATUS));
 
             if (DriveInfoLog.busType[i] != (int)EUtility.BusType.BusTypeNVME)
             {
@@ -1526,11 +1522,10 @@ namespace SSDWidget
 
         private void GetWorkLoadStatus(int i)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
-            lpDLLGetWorkloadStatus(ref lpPortNames, DriveInfoLog.SerialNumber[i], i, DriveInfoLog.TotalSectorWrite[i]);
-            workloadStatus[0] = (WORKLOAD_STATUS)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(WORKLOAD_STATUS));
+            lpDLLGetWorkloadStatus(ref ptr, DriveInfoLog.SerialNumber[i], i, DriveInfoLog.TotalSectorWrite[i]);
+            workloadStatus[0] = (WORKLOAD_STATUS)Marshal.PtrToStructure(ptr, typeof(WORKLOAD_STATUS));
 
             WorkloadStatusLog.Today[i] = workloadStatus[0].Today;
             WorkloadStatusLog.Daily[i] = workloadStatus[0].Daily;
@@ -1540,11 +1535,10 @@ namespace SSDWidget
 
         private void CoreAnalyzerReadSMARTLog(int i)
         {
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
-            lpDLLCoreAnalyzerCalculateWorkload(DriveInfoLog.Phyno[i], ref lpPortNames);
-            coreanalyzerWorkload[0] = (CORE_ANALYZER_WORKLOAD)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(CORE_ANALYZER_WORKLOAD));
+            lpDLLCoreAnalyzerCalculateWorkload(DriveInfoLog.Phyno[i], ref ptr);
+            coreanalyzerWorkload[0] = (CORE_ANALYZER_WORKLOAD)Marshal.PtrToStructure(ptr, typeof(CORE_ANALYZER_WORKLOAD));
 
             CoreAnalyzerWorkload.LogVersion[i] = coreanalyzerWorkload[0].LogVersion;
             CoreAnalyzerWorkload.gTotalCmdSumSum[i, 0] = coreanalyzerWorkload[0].gTotalCmdSumSum[0];
@@ -1586,18 +1580,17 @@ namespace SSDWidget
         {
             int k;
             k = 0;
-            IntPtr lpPortNames;
-            lpPortNames = new IntPtr();
+            IntPtr ptr = IntPtr.Zero;
 
             if (DriveInfoLog.busType[i] == (int)EUtility.BusType.BusTypeNVME)
             {
-                lpDLLNVMeCoreAnalyzerCalculateWorkload2(DriveInfoLog.Phyno[i], ref lpPortNames);
+                lpDLLNVMeCoreAnalyzerCalculateWorkload2(DriveInfoLog.Phyno[i], ref ptr);
             }
             else
             {
-                lpDLLCoreAnalyzerCalculateWorkload2(DriveInfoLog.Phyno[i], ref lpPortNames);
+                lpDLLCoreAnalyzerCalculateWorkload2(DriveInfoLog.Phyno[i], ref ptr);
             }
-            coreanalyzerWorkload2[0] = (CORE_ANALYZER_WORKLOAD2)Marshal.PtrToStructure((System.IntPtr)lpPortNames + 0, typeof(CORE_ANALYZER_WORKLOAD2));
+            coreanalyzerWorkload2[0] = (CORE_ANALYZER_WORKLOAD2)Marshal.PtrToStructure(ptr, typeof(CORE_ANALYZER_WORKLOAD2));
 
             CoreAnalyzerWorkload.gTotalCmdSumSum[i, 0] = coreanalyzerWorkload2[0].gTotalCmdSumSum[0];
             CoreAnalyzerWorkload.gTotalCmdSumSum[i, 1] = coreanalyzerWorkload2[0].gTotalCmdSumSum[1];

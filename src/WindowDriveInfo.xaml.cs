@@ -745,7 +745,7 @@ namespace SSDWidget
 
             // The native call must have set ptr to a HEALTH_STATUS. If ptr is still zero,
             // PtrToStructure cannot read it.
-            healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure(ptr + 0, typeof(HEALTH_STATUS));
+            healthStatus[0] = (HEALTH_STATUS)Marshal.PtrToStructure(ptr, typeof(HEALTH_STATUS));
 
             HeathStatusLog.percentage[i] = healthStatus[0].percentage;
             HeathStatusLog.status[i] = healthStatus[0].status;
@@ -769,7 +769,7 @@ namespace SSDWidget
                 lpDLLGetLifetimeStatus(ref ptr, DriveInfoLog.Solution[i], DriveInfoLog.SerialNumber[i], i, DriveInfoLog.AverageEraseCount[i], DriveInfoLog.PECycle[i], DriveInfoLog.PowerOnHours[i]);
             }
 
-            lifetimeStatus[0] = (LIFETIME_STATUS)Marshal.PtrToStructure(ptr + 0, typeof(LIFETIME_STATUS));
+            lifetimeStatus[0] = (LIFETIME_STATUS)Marshal.PtrToStructure(ptr, typeof(LIFETIME_STATUS));
 
             LifetimeStatusLog.lifetime[i] = lifetimeStatus[0].lifetime;
             LifetimeStatusLog.percentage[i] = lifetimeStatus[0].percentage;
@@ -786,7 +786,7 @@ namespace SSDWidget
 
             lpDLLGetWorkloadStatus(ref ptr, DriveInfoLog.SerialNumber[i], i, DriveInfoLog.TotalSectorWrite[i]);
 
-            workloadStatus[0] = (WORKLOAD_STATUS)Marshal.PtrToStructure(ptr + 0, typeof(WORKLOAD_STATUS));
+            workloadStatus[0] = (WORKLOAD_STATUS)Marshal.PtrToStructure(ptr, typeof(WORKLOAD_STATUS));
 
             WorkloadStatusLog.Today[i] = workloadStatus[0].Today;
             WorkloadStatusLog.Daily[i] = workloadStatus[0].Daily;
@@ -808,7 +808,7 @@ namespace SSDWidget
             for (int j = 0; j <= driveInfo[0].DriveLetterCnt; j++)
             {
                 lpDLLGetTRIMInfo(ref ptr, DriveInfoLog.Phyno[i], j, DriveInfoLog.DriveLetter[i, j]);
-                trimPara[0] = (TRIM_PARAM)Marshal.PtrToStructure(ptr + 0, typeof(TRIM_PARAM));
+                trimPara[0] = (TRIM_PARAM)Marshal.PtrToStructure(ptr, typeof(TRIM_PARAM));
 
                 // Only the first DriveLetterCnt calls store a partition number. The offset from
                 // the extra final call is kept only in poa.
@@ -839,7 +839,7 @@ namespace SSDWidget
             // then copied into row i.
             lpDLLCoreAnalyzerCalculateWorkload(DriveInfoLog.Phyno[i], ref ptr);
             
-            coreanalyzerWorkload[0] = (CORE_ANALYZER_WORKLOAD)Marshal.PtrToStructure(ptr + 0, typeof(CORE_ANALYZER_WORKLOAD));
+            coreanalyzerWorkload[0] = (CORE_ANALYZER_WORKLOAD)Marshal.PtrToStructure(ptr, typeof(CORE_ANALYZER_WORKLOAD));
 
             CoreAnalyzerWorkload.gTotalCmdSumSum[i,0] = coreanalyzerWorkload[0].gTotalCmdSumSum[0];
             CoreAnalyzerWorkload.gTotalCmdSumSum[i,1] = coreanalyzerWorkload[0].gTotalCmdSumSum[1];
