@@ -180,7 +180,7 @@ namespace SSDWidget
             Microsoft.Win32.SystemEvents.PowerModeChanged += new Microsoft.Win32.PowerModeChangedEventHandler(OnPowerChange);
 
             // The portable provider must be applied before any Settings.Default value is read.
-            // SetLangueIyem and SetSetting both depend on the settings file being the one named
+            // SetLanguageItem and SetSetting both depend on the settings file being the one named
             // here.
             Bluegrams.Application.PortableSettingsProvider.SettingsFileName = "setting.config";
             Bluegrams.Application.PortableSettingsProvider.ApplyProvider(SSDWidget.Properties.Settings.Default);
@@ -239,7 +239,7 @@ namespace SSDWidget
 
             // This must run after window_setting is created, because it sets that window's
             // language combo box.
-            SetLangueIyem();
+            SetLanguageItem();
         }
         private void OnPowerChange(object s, Microsoft.Win32.PowerModeChangedEventArgs e)
         {
@@ -255,7 +255,7 @@ namespace SSDWidget
             }
         }
 
-        private void SetLangueIyem()
+        private void SetLanguageItem()
         {
             CultureInfo ci = SSDWidget.Properties.Settings.Default.DefaultCulture;
 
@@ -557,7 +557,7 @@ namespace SSDWidget
                 
                 // In Intel/AMD RAID mode, drives behind the RAID controller are collected through
                 // CSMI first. The standard scan that follows appends to the same device list.
-                RefresUpdateCSMI(prgbar, mode);
+                RefreshUpdateCSMI(prgbar, mode);
             }
             
             RefreshUpdateStandard(prgbar, mode);
@@ -831,7 +831,7 @@ namespace SSDWidget
         /// Scans six SCSI ports by six phys through CSMI. raidcnt numbers RAID members in discovery
         /// order and produces the "RAID0", "RAID1" labels.
         /// </summary>
-        private void RefresUpdateCSMI(System.Windows.Controls.ProgressBar prgbar, int mode)
+        private void RefreshUpdateCSMI(System.Windows.Controls.ProgressBar prgbar, int mode)
         {
             window_drive_info.comboBox_Selec_Drive.Items.Clear();
             comboBox_Selec_Drive.Items.Clear();
@@ -890,7 +890,7 @@ namespace SSDWidget
 
             // GetDriveInfo can add combo items for entries it later rejects, so extra trailing
             // items beyond the accepted count are removed here.
-            ChceckAndFixComboItem(devcnt);
+            CheckAndFixComboItem(devcnt);
 
             window_drive_info.comboBox_Selec_Drive.SelectedIndex = 0;
 
@@ -908,7 +908,7 @@ namespace SSDWidget
             flag_refresh = false;
         }
 
-        private void ChceckAndFixComboItem(int cnt)
+        private void CheckAndFixComboItem(int cnt)
         {
             int i = window_drive_info.comboBox_Selec_Drive.Items.Count;
             if (i == cnt)
@@ -1723,7 +1723,7 @@ namespace SSDWidget
                     // month, then year offset from 2000. For example, {5,30,12,9,3,24} is shown as
                     // "2024/03/09 12:30:05".
                     int year = bytes[5] + 2000; // year start from 2000
-                    int mounth = bytes[4];
+                    int month = bytes[4];
                     int day = bytes[3];
                     int hour = bytes[2];
                     int minute = bytes[1];
@@ -1737,7 +1737,7 @@ namespace SSDWidget
                     }
                     else
                     {
-                        DriveInfoLog.LastBackupTime[i] = year.ToString("d2") + "/" + mounth.ToString("d2") + "/" + day.ToString("d2") + " " + hour.ToString("d2") + ":" + minute.ToString("d2") + ":" + second.ToString("d2");
+                        DriveInfoLog.LastBackupTime[i] = year.ToString("d2") + "/" + month.ToString("d2") + "/" + day.ToString("d2") + " " + hour.ToString("d2") + ":" + minute.ToString("d2") + ":" + second.ToString("d2");
                     }
                     
                 }
@@ -2255,7 +2255,7 @@ namespace SSDWidget
             // This works out to the tab's own position from 1 to 4. For example, with tabShift 2
             // on tab 3, CurrDev is 4 and the index is 3.
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
         private void Btn_Tab2_Click(object sender, RoutedEventArgs e)
@@ -2268,7 +2268,7 @@ namespace SSDWidget
             DriveInfoLog.CurrDev = 1+tabShift;
 
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
         private void Btn_Tab3_Click(object sender, RoutedEventArgs e)
@@ -2281,7 +2281,7 @@ namespace SSDWidget
             DriveInfoLog.CurrDev = 2+tabShift;
 
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
         private void Btn_Tab4_Click(object sender, RoutedEventArgs e)
@@ -2294,10 +2294,10 @@ namespace SSDWidget
             DriveInfoLog.CurrDev = 3+tabShift;
 
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
-        private void swichTab(int index)
+        private void switchTab(int index)
         {
             switch (index)
             {
@@ -2470,10 +2470,10 @@ namespace SSDWidget
 
 
             // Shifting keeps CurrDev unchanged when it stays inside the window. When it falls
-            // outside, swichTab moves it to tab 4. For example, with CurrDev 4 and tabShift now 0,
+            // outside, switchTab moves it to tab 4. For example, with CurrDev 4 and tabShift now 0,
             // the index is 5, so tab 4 is selected.
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
         private void Btn_Tab_Right_Control_Click(object sender, RoutedEventArgs e)
@@ -2498,7 +2498,7 @@ namespace SSDWidget
             Label_Tab4.Content = "Drive" + four;
 
             int index = DriveInfoLog.CurrDev + 1 - tabShift;
-            swichTab(index);
+            switchTab(index);
         }
 
         #region Save Log

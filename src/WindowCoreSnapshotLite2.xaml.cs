@@ -70,8 +70,8 @@ namespace SSDWidget
         const int DefCoresnapshotSecurityErase = 3;
         const int DefCoresnapshotSystemReady = 4;
         const int DefCoresnapshotAutoRecoveryEnable = 5;
-        const int DefCoresnapshotBootFaildCounts = 6;
-        const int DefCoresnapshotBootFaildTimes = 7;
+        const int DefCoresnapshotBootFailedCounts = 6;
+        const int DefCoresnapshotBootFailedTimes = 7;
         int ret = 0;
         int backup_pending_phyno;
         int backup_pending_devindex;
@@ -79,7 +79,7 @@ namespace SSDWidget
         int DefSecurityErase = 2;
         int DefTrim = 3;
         int DefWriteProtect = 4;
-        int DefShorTest = 0;
+        int DefShortTest = 0;
         bool isCSFinished = true;
         int auto_recovery_count = -1;
         int auto_recovery_time = -1;
@@ -787,7 +787,7 @@ namespace SSDWidget
                     return 1;
                 }
             }
-            else if (mode == DefCoresnapshotBootFaildCounts)
+            else if (mode == DefCoresnapshotBootFailedCounts)
             {
                 ret = lpDLLCoreSnapShot_SetFeature(phyno, 3, value);
                 if (ret == 0)
@@ -799,7 +799,7 @@ namespace SSDWidget
                     return 1;
                 }
             }
-            else if (mode == DefCoresnapshotBootFaildTimes)
+            else if (mode == DefCoresnapshotBootFailedTimes)
             {
                 ret = lpDLLCoreSnapShot_SetFeature(phyno, 4, value);
                 if (ret == 0)
@@ -1064,14 +1064,14 @@ namespace SSDWidget
                     return;
                 }
 
-                ret = DoCoresnapshot(DefCoresnapshotBootFaildCounts, bootfailedcounts);
+                ret = DoCoresnapshot(DefCoresnapshotBootFailedCounts, bootfailedcounts);
                 GetResult("Boot Failed Counts", ret, true, false);
                 if (ret != 0)
                 {
                     return;
                 }
 
-                ret = DoCoresnapshot(DefCoresnapshotBootFaildTimes, bootfailedtimes);
+                ret = DoCoresnapshot(DefCoresnapshotBootFailedTimes, bootfailedtimes);
                 GetResult("Boot Failed Time", ret, true, false);
                 if (ret != 0)
                 {
