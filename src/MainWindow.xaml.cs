@@ -464,7 +464,6 @@ namespace SSDWidget
             switch (msg)
             {
                 case 537: // WM_DEVICECHANGE
-                    int a = wParam.ToInt32();
                     break;
 
             }
@@ -1579,7 +1578,6 @@ namespace SSDWidget
         private void CoreAnalyzerReadSMARTLog2(int i)
         {
             int k;
-            k = 0;
             IntPtr ptr = IntPtr.Zero;
 
             if (DriveInfoLog.busType[i] == (int)EUtility.BusType.BusTypeNVME)
@@ -1695,7 +1693,7 @@ namespace SSDWidget
             int present_hour = dt.Hour;
             // The weekday is sent as a one-hot bit mask, not as a number. Sunday (DayOfWeek 0)
             // gives 1, Monday gives 2, and Saturday (6) gives 64.
-            int present_week = (int)1 << (int)dt.DayOfWeek;
+            int present_week = 1 << (int)dt.DayOfWeek;
             int present_day = dt.Day;
             int present_month = dt.Month;
             // The year is sent as an offset from 2000, so 2024 becomes 24. GetSSDBackupTime

@@ -632,9 +632,7 @@ namespace SSDWidget
         public int SSDBackup(int phyno, int mode)
         {
             int ret = 0;
-            string pattern = String.Empty;
             //Buffer data format is defined by each customer
-            StringBuilder sb = new StringBuilder();
             byte[] data = new byte[512];
             // DateTime.Now is read once per field, so a rollover between reads can mix values from
             // adjacent seconds.
@@ -646,7 +644,7 @@ namespace SSDWidget
             // day, 4 = month, 5 = year minus 2000, so the year fits in one byte.
             data[1] = (byte)(DateTime.Now.Minute);
             data[0] = (byte)(DateTime.Now.Second);
-            data[510] = (byte)196;
+            data[510] = 196;
 
             // When i reaches 511, data[511] is still 0, so ret holds the sum of bytes 0..510. The
             // last byte becomes its two's complement, which makes all 512 bytes sum to 0 mod 256.
@@ -659,7 +657,6 @@ namespace SSDWidget
                 {
                     data[511] = (byte)(~ret + 1);
                 }
-                sb.Append(data[i].ToString("X2"));
             }
 
             // The native side receives a copy of the 512 bytes in unmanaged memory.
@@ -697,9 +694,7 @@ namespace SSDWidget
             if (mode == DefCoresnapshotBackup)
             {
                 int i = 0;
-                string pattern = String.Empty;
                 //Buffer data format is defined by each customer
-                StringBuilder sb = new StringBuilder();
                 byte[] data = new byte[512];
                 data[5] = (byte)(DateTime.Now.Year - 2000);
                 data[4] = (byte)(DateTime.Now.Month);
@@ -707,7 +702,7 @@ namespace SSDWidget
                 data[2] = (byte)(DateTime.Now.Hour);
                 data[1] = (byte)(DateTime.Now.Minute);
                 data[0] = (byte)(DateTime.Now.Second);
-                data[510] = (byte)196;
+                data[510] = 196;
 
                 // Same checksum rule as SSDBackup: byte 511 is chosen so the whole 512-byte buffer
                 // sums to 0 mod 256. ret is reused as the running sum and is overwritten by the
@@ -719,7 +714,6 @@ namespace SSDWidget
                     {
                         data[511] = (byte)(~ret + 1);
                     }
-                    sb.Append(data[i].ToString("X2"));
                 }
 
                 IntPtr pArray = Marshal.AllocHGlobal(Marshal.SizeOf(data[0]) * (data.Length));
@@ -1171,9 +1165,6 @@ namespace SSDWidget
             ThreadPool.QueueUserWorkItem(o =>
             {
                 int ret = 0;
-                int i = 0;
-                byte[] data = new byte[6];
-                int phyno = DriveInfoLog.Phyno[DriveInfoLog.CurrDev];
                 int devIndex = DriveInfoLog.CurrDev;
 
                 ret = DoCoresnapshot(DefCoresnapshotBackup, 0);
@@ -1206,10 +1197,6 @@ namespace SSDWidget
             ThreadPool.QueueUserWorkItem(o =>
             {
                 int ret = 0;
-                int i = 0;
-                byte[] data = new byte[6];
-                int phyno = DriveInfoLog.Phyno[DriveInfoLog.CurrDev];
-                int devIndex = DriveInfoLog.CurrDev;
 
                 ret = DoCoresnapshot(DefCoresnapshotBackup, 0);
                 GetResult("Data Backup ", ret, false, false);

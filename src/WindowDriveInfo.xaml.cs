@@ -228,7 +228,7 @@ namespace SSDWidget
 
             if (DriveInfoLog.busType[idx] == (int)BusType.BusTypeNvme)
             {
-                mode = (ulong)NVME_SMART_LOG.SSDProtectMode[idx];
+                mode = NVME_SMART_LOG.SSDProtectMode[idx];
             }
             else
             {
@@ -249,7 +249,7 @@ namespace SSDWidget
             }
             else if (mode == (ulong)ProtectMode.SSDModeReadOnly)
             {
-                label_DriveStatus.Content = this.FindResource("Read Only Mode").ToString(); ;
+                label_DriveStatus.Content = this.FindResource("Read Only Mode").ToString();
             }
             else
             {
@@ -404,8 +404,7 @@ namespace SSDWidget
         public void ShowLifetimeStatus()
         {
             int idx = DriveInfoLog.CurrDev;
-            int percent = 100;
-            percent = LifetimeStatusLog.percentage[idx];
+            int percent = LifetimeStatusLog.percentage[idx];
             BitmapImage bi = new BitmapImage();
 
             // Each image covers a 10-point band of the percentage. For example, 100 or more uses
